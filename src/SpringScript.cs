@@ -88,7 +88,7 @@ public class SpringScript : MonoBehaviour
         }
     }
 
-    void OnCollisionLeave2D(Collision2D collision)
+    void OnCollisionExit2D(Collision2D collision)
     {
         if (collision.gameObject.tag == "Ground" && ground == true)
         {
