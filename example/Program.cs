@@ -1,6 +1,5 @@
 // The start: a short host that does the Unity engine's part. It builds each scene's objects in code,
-// in place of the scene files, with blank placeholder art and sounds, and runs the game from
-// commands typed one a line.
+// in place of the scene files, with blank placeholder art and sounds, and runs typed commands.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -25,6 +24,7 @@ public static class Program
     public static void Start()
     {
         Engine.Reset();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         SceneManager.scenes.Clear();
         SceneManager.scenes.Add(("Menu", Menu));
         for (int i = 1; i <= 4; i++)
@@ -48,7 +48,7 @@ public static class Program
             Engine.Press(key);
             Engine.Frame();
         }
-        else if (command == "wait2" && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+        else if (command == "wait2" && float.TryParse(w[1], out float seconds))
         {
             for (int i = 0; i < Math.Round(seconds / Time.deltaTime) && !Application.hasQuit; i++)
             {
@@ -78,10 +78,9 @@ public static class Program
             var body = o[0].GetComponent<Rigidbody2D>();
             var sprite = o[0].GetComponent<SpriteRenderer>();
             var sound = o[0].GetComponent<AudioSource>();
-            Console.WriteLine(FormattableString.Invariant($"{w[1]} at ({p.x:0.00}, {p.y:0.00})")
-                + (body ? FormattableString.Invariant($", velocity ({body.velocity.x:0.00}, {body.velocity.y:0.00})") : "")
+            Console.WriteLine($"{w[1]} at ({p.x:0.00}, {p.y:0.00})" + (body ? $", velocity ({body.velocity.x:0.00}, {body.velocity.y:0.00})" : "")
                 + (sprite ? (sprite.enabled ? ", shown" : ", hidden") + (sprite.flipX ? ", facing left" : ", facing right") : "")
-                + (sound ? FormattableString.Invariant($", pitch {sound.pitch:0.000}") : ""));
+                + (sound ? $", pitch {sound.pitch:0.000}" : ""));
         }
         else
         {

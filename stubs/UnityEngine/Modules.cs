@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         // The build list: each scene's name and the host's builder, in place of the scene files.
-        public static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
+        public static readonly List<(string name, Action build)> scenes = new();
         internal static int active, pending = -1;
 
         public static void LoadScene(int sceneBuildIndex) => pending = sceneBuildIndex;

@@ -28,7 +28,7 @@ public class Object
         var source = (GameObject)original;
         var copy = new GameObject(source.name + "(Clone)") { tag = source.tag };
         copy.transform.parent = parent;
-        var map = new Dictionary<object, object> { [source] = copy, [source.transform] = copy.transform };
+        var map = new Dictionary<object, object> { [source] = copy };
         foreach (var c in source.components)
         {
             var k = (Component)c.MemberwiseClone();
@@ -54,7 +54,7 @@ public class GameObject : Object
 {
     public string tag = "Untagged";
     public readonly Transform transform = new Transform();
-    public readonly List<Component> components = new List<Component>();
+    public readonly List<Component> components = new();
     internal bool activeSelf = true, kept, destroyed;
 
     // A prefab is held out of the scene.
@@ -186,13 +186,13 @@ public class ParticleSystem : Component
     public struct ShapeModule
     {
         internal ParticleSystem system;
-        public Vector3 rotation { get => system.rotation; set => system.rotation = value; }
+        public Vector3 rotation { set => system.rotation = value; }
     }
 
     public struct MainModule
     {
         internal ParticleSystem system;
-        public bool loop { get => system.loop; set => system.loop = value; }
+        public bool loop { set => system.loop = value; }
     }
 }
 
@@ -227,7 +227,7 @@ public enum KeyCode { Escape, R, D, RightArrow, A, LeftArrow, W, UpArrow, Space 
 
 public static class Input
 {
-    internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+    internal static readonly HashSet<KeyCode> down = new();
 
     public static bool anyKeyDown => down.Count > 0;
 
@@ -248,7 +248,7 @@ public class WaitForSeconds
 
 public static class Random
 {
-    static readonly System.Random rng = new System.Random();
+    static readonly System.Random rng = new();
 
     public static int Range(int min, int max) => rng.Next(min, max);
 }
@@ -267,10 +267,10 @@ public static class Application
 // The engine's part: frames, coroutines, contacts and scene loads.
 public static class Engine
 {
-    public static readonly List<GameObject> objects = new List<GameObject>();
-    internal static readonly HashSet<GameObject> doomed = new HashSet<GameObject>();
-    static readonly List<(GameObject a, GameObject b)> contacts = new List<(GameObject, GameObject)>();
-    static readonly List<(MonoBehaviour owner, IEnumerator steps, double at)> routines = new List<(MonoBehaviour, IEnumerator, double)>();
+    public static readonly List<GameObject> objects = new();
+    internal static readonly HashSet<GameObject> doomed = new();
+    static readonly List<(GameObject a, GameObject b)> contacts = new();
+    static readonly List<(MonoBehaviour owner, IEnumerator steps, double at)> routines = new();
     static double time;
     internal static bool building;
 
