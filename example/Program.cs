@@ -43,7 +43,7 @@ public static class Program
         var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         var o = w.Skip(1).Select(Find).ToArray();
         var command = w.FirstOrDefault() + w.Length;
-        if (command == "press2" && Enum.TryParse(w[1], true, out KeyCode key) && Enum.IsDefined(key))
+        if (command == "press2" && char.IsLetter(w[1][0]) && Enum.TryParse(w[1], true, out KeyCode key) && Enum.IsDefined(key))
         {
             Engine.Press(key);
             Engine.Frame();
