@@ -1,5 +1,5 @@
-// Each test starts from a fresh Menu and types its commands into the host; the engine's state is
-// static, so the tests stay in this one class, which xunit runs one test at a time.
+// Each test types commands into the host from a fresh Menu; the engine's state is static, so the
+// tests stay in one class, which xunit runs one test at a time.
 using System;
 using System.IO;
 using System.Linq;

@@ -142,7 +142,7 @@ public class AudioClip : Object
     public AudioClip(string name) => this.name = name;
 }
 
-// Prints each sound it plays in place of a speaker; as nothing keeps sounding, Stop has nothing to end.
+// Prints each sound it plays in place of a speaker; nothing keeps sounding for Stop to end.
 public class AudioSource : Component
 {
     public AudioClip clip;
