@@ -355,7 +355,12 @@ public static class Engine
         b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, args);
     }
 
-    static void Send(GameObject o, string message, object arg) => o.components.OfType<MonoBehaviour>().ToList().ForEach(b => Send(b, message, arg));
+    // Each object gets arg(the other).
+    static void Send(GameObject a, GameObject b, string message, Func<GameObject, object> arg)
+    {
+        a.components.OfType<MonoBehaviour>().ToList().ForEach(x => Send(x, message, arg(b)));
+        b.components.OfType<MonoBehaviour>().ToList().ForEach(x => Send(x, message, arg(a)));
+    }
 
     // Each body's downward velocity drops to 0, and it does not fall while it touches anything.
     public static void Touch(GameObject a, GameObject b)
@@ -365,20 +370,14 @@ public static class Engine
         {
             body.velocity.y = 0;
         }
-        Send(a, "OnCollisionEnter2D", new Collision2D { gameObject = b });
-        Send(b, "OnCollisionEnter2D", new Collision2D { gameObject = a });
+        Send(a, b, "OnCollisionEnter2D", o => new Collision2D { gameObject = o });
     }
 
     public static void Leave(GameObject a, GameObject b)
     {
         contacts.RemoveAll(c => c == (a, b) || c == (b, a));
-        Send(a, "OnCollisionExit2D", new Collision2D { gameObject = b });
-        Send(b, "OnCollisionExit2D", new Collision2D { gameObject = a });
+        Send(a, b, "OnCollisionExit2D", o => new Collision2D { gameObject = o });
     }
 
-    public static void Enter(GameObject a, GameObject b)
-    {
-        Send(a, "OnTriggerEnter2D", b.GetComponent<Collider2D>());
-        Send(b, "OnTriggerEnter2D", a.GetComponent<Collider2D>());
-    }
+    public static void Enter(GameObject a, GameObject b) => Send(a, b, "OnTriggerEnter2D", o => o.GetComponent<Collider2D>());
 }
