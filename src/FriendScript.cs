@@ -214,16 +214,16 @@ public class FriendScript : MonoBehaviour {
 			if(direction == 1)
 			{
 				direction = -1;
-				transform.position += new Vector3(Time.deltaTime * walkForce, 0f, 0f);
+				transform.position -= new Vector3(Time.deltaTime * walkForce, 0f, 0f);
 				var dustVar = dust.shape;
-				dustVar.rotation = new Vector3(0f, 180f, 0f);
+				dustVar.rotation = new Vector3(0f, 0f, 0f);
 				GetComponent<SpriteRenderer>().flipX = true;
 			} else
 			{
 				direction = 1;
-				transform.position -= new Vector3(Time.deltaTime * walkForce, 0f, 0f);
+				transform.position += new Vector3(Time.deltaTime * walkForce, 0f, 0f);
 				var dustVar = dust.shape;
-				dustVar.rotation = new Vector3(0f, 0f, 0f);
+				dustVar.rotation = new Vector3(0f, 180f, 0f);
 				GetComponent<SpriteRenderer>().flipX = false;
 			}
 		}

@@ -74,7 +74,7 @@ public class GameTests
         Play("press D", "wait 1");
         Assert.Equal(1.5f, Find("Friend").transform.position.x, 0.01f);
         Run("touch Friend Wall", "wait 1");
-        Assert.Equal(0.025f, Find("Friend").transform.position.x, 0.01f);
+        Assert.Equal(-0.025f, Find("Friend").transform.position.x, 0.01f);
         Assert.True(Get<SpriteRenderer>("Friend").flipX);
     }
 
