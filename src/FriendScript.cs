@@ -64,7 +64,7 @@ public class FriendScript : MonoBehaviour {
 			fallSrc.Stop();
 			hitCard.SetActive(true);
 			fallSrc.PlayOneShot(hitSound);
-			GameObject ragDa = (GameObject)Instantiate(ragDoll, gameObject.transform.parent);
+			GameObject ragDa = Instantiate(ragDoll, gameObject.transform.parent);
 			ragDa.transform.position = gameObject.transform.position;
 			if(direction == 1)
 			{

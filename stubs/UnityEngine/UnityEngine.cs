@@ -23,9 +23,9 @@ public class Object
     public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
 
     // Copies a prefab into the scene; fields that point into the prefab point into the copy.
-    public static Object Instantiate(Object original, Transform parent)
+    public static T Instantiate<T>(T original, Transform parent) where T : Object
     {
-        var source = (GameObject)original;
+        var source = (GameObject)(Object)original;
         var copy = new GameObject(source.name + "(Clone)") { tag = source.tag };
         copy.transform.parent = parent;
         var map = new Dictionary<object, object> { [source] = copy };
@@ -46,7 +46,7 @@ public class Object
                 }
             }
         }
-        return copy;
+        return (T)(Object)copy;
     }
 }
 
