@@ -64,16 +64,16 @@ public class FriendScript : MonoBehaviour {
 			fallSrc.Stop();
 			hitCard.SetActive(true);
 			fallSrc.PlayOneShot(hitSound);
-			GameObject ragDa = Instantiate(ragDoll, gameObject.transform.parent);
-			ragDa.transform.position = gameObject.transform.position;
+			GameObject ragDollClone = Instantiate(ragDoll, gameObject.transform.parent);
+			ragDollClone.transform.position = gameObject.transform.position;
 			if(direction == 1)
 			{
 				// The ragdoll is thrown up and away from the walking direction, scaled by the last
 				// fall speed.
-				ragDa.GetComponent<Rigidbody2D>().AddForce(new Vector2(-(velocityY * Time.fixedDeltaTime * 250), -(velocityY * Time.fixedDeltaTime * 500)), ForceMode2D.Impulse);
+				ragDollClone.GetComponent<Rigidbody2D>().AddForce(new Vector2(-(velocityY * Time.fixedDeltaTime * 250), -(velocityY * Time.fixedDeltaTime * 500)), ForceMode2D.Impulse);
 			} else
 			{
-				ragDa.GetComponent<Rigidbody2D>().AddForce(new Vector2(velocityY * Time.fixedDeltaTime * 250, -(velocityY * Time.fixedDeltaTime * 500)), ForceMode2D.Impulse);
+				ragDollClone.GetComponent<Rigidbody2D>().AddForce(new Vector2(velocityY * Time.fixedDeltaTime * 250, -(velocityY * Time.fixedDeltaTime * 500)), ForceMode2D.Impulse);
 			}
 			gameObject.GetComponent<SpriteRenderer>().enabled = false;
 			yield return new WaitForSeconds(1f);
