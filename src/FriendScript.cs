@@ -156,13 +156,13 @@ public class FriendScript : MonoBehaviour {
 		if(direction == 1)
 		{
 			transform.position += new Vector3(Time.deltaTime * walkForce, 0f, 0f);
-			var dustVar = dust.shape;
-			dustVar.rotation = new Vector3(0f, 180f, 0f);
+			var dustShape = dust.shape;
+			dustShape.rotation = new Vector3(0f, 180f, 0f);
 		} else
 		{
 			transform.position -= new Vector3(Time.deltaTime * walkForce, 0f, 0f);
-			var dustVar = dust.shape;
-			dustVar.rotation = new Vector3(0f, 0f, 0f);
+			var dustShape = dust.shape;
+			dustShape.rotation = new Vector3(0f, 0f, 0f);
 		}
 
 		// Only a real fall updates velocityY, so small bounces leave the stored speed alone.
@@ -191,8 +191,8 @@ public class FriendScript : MonoBehaviour {
 		// Objects tagged "Death" act as walkable floor here.
 		if(collision.gameObject.tag == "Death")
 		{
-			var dustVar = dust.main;
-			dustVar.loop = false;
+			var dustMain = dust.main;
+			dustMain.loop = false;
 			if(ground && !failed)
 			{
 				if(rigidBody.velocity.y < 0.1f)
@@ -215,15 +215,15 @@ public class FriendScript : MonoBehaviour {
 			{
 				direction = -1;
 				transform.position -= new Vector3(Time.deltaTime * walkForce, 0f, 0f);
-				var dustVar = dust.shape;
-				dustVar.rotation = new Vector3(0f, 0f, 0f);
+				var dustShape = dust.shape;
+				dustShape.rotation = new Vector3(0f, 0f, 0f);
 				GetComponent<SpriteRenderer>().flipX = true;
 			} else
 			{
 				direction = 1;
 				transform.position += new Vector3(Time.deltaTime * walkForce, 0f, 0f);
-				var dustVar = dust.shape;
-				dustVar.rotation = new Vector3(0f, 180f, 0f);
+				var dustShape = dust.shape;
+				dustShape.rotation = new Vector3(0f, 180f, 0f);
 				GetComponent<SpriteRenderer>().flipX = false;
 			}
 		}
@@ -308,8 +308,8 @@ public class FriendScript : MonoBehaviour {
 
 		if(collision.gameObject.tag == "Ground")
 		{
-			var dustVar = dust.main;
-			dustVar.loop = true;
+			var dustMain = dust.main;
+			dustMain.loop = true;
 		}
 
 		if(collision.gameObject.tag == "Die" && !failed)
