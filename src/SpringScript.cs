@@ -17,7 +17,7 @@ public class SpringScript : MonoBehaviour
         
     }
 
-    IEnumerator Jump(int direction, float force)
+    IEnumerator Jump(int sideForce, float upForce)
     {
         animator.SetBool("Jump", true);
         // The quarter-second delay lets the jump animation wind up before the force is applied.
@@ -27,7 +27,7 @@ public class SpringScript : MonoBehaviour
         ground = false;
         // Scaling by fixedDeltaTime keeps the impulse small; at 0.02 s a side jump of 45, 150
         // pushes by 0.9, 3.
-        rigidBody.AddForce(new Vector2(Time.fixedDeltaTime * direction, Time.fixedDeltaTime * force), ForceMode2D.Impulse);
+        rigidBody.AddForce(new Vector2(Time.fixedDeltaTime * sideForce, Time.fixedDeltaTime * upForce), ForceMode2D.Impulse);
         // Clearing jump last lets the landing branch run again on the next ground contact.
         jump = false;
     }
